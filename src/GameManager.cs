@@ -210,9 +210,9 @@ public class GameManager : MonoBehaviour
         // loop relies on this cap to end.
         int max = width*length / 5;
 
-        for (int i = 0; i < length; i++)
+        for (int i = 0; i < width; i++)
         {
-            for (int j = 0; j < width; j++)
+            for (int j = 0; j < length; j++)
             {
                 int index = Random.Range(0, 5);
                 while (elementCounts[index] >= max)
@@ -220,8 +220,6 @@ public class GameManager : MonoBehaviour
                     index = Random.Range(0, 5);
                 }
                 elementCounts[index]++;
-                // i steps along x and j along y, so width loops in the inner loop run along y;
-                // this only matches when width equals length.
                 GameObject ele = Instantiate(elementPrefabs[index], new Vector3(leftBottomCorner.x + i, leftBottomCorner.y+j), Quaternion.identity, map);
                 ele.GetComponent<Element>().posiX = i;
                 ele.GetComponent<Element>().posiY = j;
