@@ -179,7 +179,7 @@ namespace UnityEngine
     {
         public static bool GetKeyDown(KeyCode key)
         {
-            return key != KeyCode.None && key == Engine.key;
+            return key == Engine.key;
         }
     }
 
