@@ -22,7 +22,7 @@ public static class Program
         Engine.Play(BuildScene);
     }
 
-    private static void BuildScene()
+    public static void BuildScene()
     {
         GameManager gm = new GameObject(nameof(GameManager)).AddComponent<GameManager>();
         gm.mapX = 5;

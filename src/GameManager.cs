@@ -54,10 +54,17 @@ public class GameManager : MonoBehaviour
     {
         GenerateMap(map.position, mapX, mapY);
 
+        // A refused size builds no tiles, so the board stays empty.
+        if (map.childCount == 0)
+        {
+            list = new Element[0];
+            return;
+        }
+
         for (int i = 0; i < list.Length; i++)
         {
             // Assumes the map holds exactly the generated tiles, in creation order; any other
-            // child or a skipped build breaks this lookup.
+            // child breaks this lookup.
             list[i] = map.GetChild(i).GetComponent<Element>();
         }
 
@@ -118,8 +125,14 @@ public class GameManager : MonoBehaviour
         Fire.text = FireEnergy.ToString();
         Earth.text = EarthEnergy.ToString();
 
+        // An empty board has no element to take over.
+        if (list.Length == 0)
+        {
+            return;
+        }
+
         // Every element is tested in turn, so two elements at exactly half each both reach Win or
-        // Lose in the same frame and the later call sets the text.
+        // Lose in the same frame and the later call sets the text and label.
         if (MetalEnergy >= TotalEnergy / 2f)
         {
             if(player.selfElement == Element.Elements.Metal)
@@ -180,6 +193,7 @@ public class GameManager : MonoBehaviour
     public void Win(Element.Elements most)
     {
         panel.SetActive(true);
+        winUI.gameObject.SetActive(true);
         loseUI.gameObject.SetActive(false);
         description.text = most.ToString() + " take over the world!";
     }
@@ -187,6 +201,7 @@ public class GameManager : MonoBehaviour
     public void Lose(Element.Elements most)
     {
         panel.SetActive(true);
+        loseUI.gameObject.SetActive(true);
         winUI.gameObject.SetActive(false);
         description.text = most.ToString() + " take over the world!";
     }

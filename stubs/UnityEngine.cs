@@ -154,6 +154,7 @@ namespace UnityEngine
     {
         public Vector3 position;
         internal List<Transform> children = new List<Transform>();
+        public int childCount => children.Count;
 
         public Transform GetChild(int index)
         {

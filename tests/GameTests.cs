@@ -50,6 +50,19 @@ public class GameTests
         gm.GenerateMap(gm.map.position, 3, 3);
 
         Assert.Equal(new[] { 4, 4, 4, 4, 4 }, gm.elementCounts);
+
+        Engine.Play(() =>
+        {
+            Program.BuildScene();
+            GameManager sized = GameObject.Find(nameof(GameManager)).GetComponent<GameManager>();
+            (sized.mapX, sized.mapY) = (3, 3);
+        });
+        Program.Press(KeyCode.D);
+
+        gm = GameObject.Find(nameof(GameManager)).GetComponent<GameManager>();
+        Assert.Equal((0, 0), (gm.map.childCount, gm.list.Length));
+        Assert.Equal(("0", "0"), (gm.Total.text, gm.ToWin.text));
+        Assert.False(gm.panel.activeSelf);
     }
 
     [Fact]
